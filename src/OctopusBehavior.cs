@@ -1,4 +1,3 @@
-using Arugula.Util;
 using System.Collections;
 using UnityEngine;
 

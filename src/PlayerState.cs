@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Animations;
-using UnityEngine.Events;
 using Arugula;
 using Arugula.Audio;
 using TMPro;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 public class PlayerState : MonoBehaviour
