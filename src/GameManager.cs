@@ -65,7 +65,7 @@ public class GameManager : MonoBehaviour
             growthBar.currentValue = currentSeconds / roundSeconds;
 
             // The flags make each hint and bar colour change happen once per round. They are
-            // cleared only when the round ends.
+            // cleared when the round ends and when the game resets.
             if (growthBar.currentValue >= warningThreshold && growthBar.currentValue <= dangerThreshold)
             {
                 if (!flagWarning)
@@ -139,6 +139,8 @@ public class GameManager : MonoBehaviour
         playerHint.HideHint();
         growthBar.gameObject.SetActive(false);
         currentSeconds = 0f;
+        flagWarning = false;
+        flagDanger = false;
         startTitle.SetActive(true);
         iTween.PunchScale(startTitle, punchAmount, .5f);
         endMessage.SetActive(false);

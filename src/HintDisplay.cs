@@ -15,7 +15,7 @@ public class HintDisplay : MonoBehaviour
 
     public Sprite[] hints;
 
-    private HintState currentState;
+    private HintState? currentState;
     private SpriteRenderer hintSprite;
     private Hashtable hideTween;
 

@@ -186,7 +186,7 @@ public class ItemSpawner : MonoBehaviour
         currentShellTime = 0f;
         currentShellInterval = GetNewInterval(minSpawnInterval, maxSpawnInterval);
 
-        currentTrashInterval = 0f;
+        currentTrashTime = 0f;
         currentTrashInterval = GetNewInterval(minSpawnInterval*2, maxSpawnInterval*2);
     }
 

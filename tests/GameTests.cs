@@ -228,4 +228,43 @@ public class GameTests : EngineTest
         Assert.Equal(new Vector3(10, 0, 0), octopus.position);
         Assert.Equal(3, game.octopus.octopus.transform.localPosition.y, 3);
     }
+
+    [Fact]
+    public void TheNextGameStartsItsTrashTimerAfresh()
+    {
+        // Trash every 4 s.
+        game.spawner.minSpawnInterval = game.spawner.maxSpawnInterval = 2;
+        StartAway();
+        game.crab.ToggleShell(true);
+        Do("wait 3");
+        game.manager.EndGame();
+        Do("wait 8.1");
+        game.crab.transform.position = new Vector3(40, 0, 0);
+        Do(PressStart + "; wait 1.5");
+        Assert.DoesNotContain(Items, i => i.Value < 0);
+    }
+
+    [Fact]
+    public void AGameEndedAfterTheWarningWarnsAgainInTheNextOne()
+    {
+        StartAway();
+        game.crab.ToggleShell(true);
+        Do("wait 5.5");
+        game.manager.EndGame();
+        Do("wait 8.1");
+        game.crab.transform.position = new Vector3(40, 0, 0);
+        Do(PressStart);
+        game.crab.ToggleShell(true);
+        Do("wait 5.5");
+        Assert.Equal(new Color(1, 1, 0), game.bar.color);
+        Assert.Equal("Warning", game.hint.sprite.name);
+    }
+
+    [Fact]
+    public void TheFirstGameShowsTheNekkidHintAtItsStart()
+    {
+        StartAway();
+        Assert.True(game.hint.enabled);
+        Assert.Equal("Nekkid", game.hint.sprite.name);
+    }
 }
