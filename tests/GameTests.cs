@@ -24,6 +24,18 @@ public class GameTests : EngineTest
         Do(PressStart);
     }
 
+    /// <summary>A sheltered game that ends after the given seconds; then back at the title, the crab moves away again.</summary>
+    void PlayAGameThatEndsAfter(float seconds)
+    {
+        StartAway();
+        game.crab.ToggleShell(true);
+        Program.Wait(seconds);
+        game.manager.EndGame();
+        Do("wait 8.1");
+        Assert.True(Title.activeSelf);
+        game.crab.transform.position = new Vector3(40, 0, 0);
+    }
+
     /// <summary>An item dropped as the spawner does, next to the crab.</summary>
     void Touch(CollectibleItem item, float value, int size)
     {
@@ -234,12 +246,7 @@ public class GameTests : EngineTest
     {
         // Trash every 4 s.
         game.spawner.minSpawnInterval = game.spawner.maxSpawnInterval = 2;
-        StartAway();
-        game.crab.ToggleShell(true);
-        Do("wait 3");
-        game.manager.EndGame();
-        Do("wait 8.1");
-        game.crab.transform.position = new Vector3(40, 0, 0);
+        PlayAGameThatEndsAfter(3);
         Do(PressStart + "; wait 1.5");
         Assert.DoesNotContain(Items, i => i.Value < 0);
     }
@@ -247,12 +254,7 @@ public class GameTests : EngineTest
     [Fact]
     public void AGameEndedAfterTheWarningWarnsAgainInTheNextOne()
     {
-        StartAway();
-        game.crab.ToggleShell(true);
-        Do("wait 5.5");
-        game.manager.EndGame();
-        Do("wait 8.1");
-        game.crab.transform.position = new Vector3(40, 0, 0);
+        PlayAGameThatEndsAfter(5.5f);
         Do(PressStart);
         game.crab.ToggleShell(true);
         Do("wait 5.5");
