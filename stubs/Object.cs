@@ -25,7 +25,7 @@ namespace UnityEngine
         /// <summary>Clones a game object with its children and components; an inactive original gives an inactive clone.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            var source = original is Component c ? c.gameObject : (GameObject)(Object)original;
+            var source = (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
             var clone = Clone(source, null, map);
             clone.name = source.name + "(Clone)";
