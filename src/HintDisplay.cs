@@ -31,7 +31,7 @@ public class HintDisplay : MonoBehaviour
 
     public void SetHint(HintState state, bool autoHide)
     {
-        // Repeating the current state does nothing, so a repeat call neither redraws the sprite
+        // Repeating the shown state does nothing, so a repeat call neither redraws the sprite
         // nor schedules another auto-hide.
         if (currentState != state)
         {
@@ -55,6 +55,7 @@ public class HintDisplay : MonoBehaviour
     {
         fade = false;
         hintSprite.enabled = false;
+        currentState = null;
     }
 
     private void ResetHint()

@@ -100,6 +100,7 @@ public class ItemSpawner : MonoBehaviour
 
     private void DropShell(int size, float lifespan)
     {
+        currentShell = null;
         for (int i = 0; i < maxPoolSize; i++)
         {
             if (!shellPool[i].activeInHierarchy)
@@ -134,6 +135,7 @@ public class ItemSpawner : MonoBehaviour
 
     private void DropTrash(int size)
     {
+        currentTrash = null;
         for (int i = 0; i < maxPoolSize; i++)
         {
             if (!trashPool[i].activeInHierarchy)

@@ -80,6 +80,7 @@ public class OctopusBehavior : MonoBehaviour
     public void Reset()
     {
         Stop();
+        hunting = false;
         moveSpeed = baseSpeed;
         transform.position = homePosition;
         // The child goes back to its start position, undoing the drop tween.

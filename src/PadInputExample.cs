@@ -12,6 +12,13 @@ public class PadInputExample : MonoBehaviour
         PadInput.OnAnyButtonReleased  += PadInput_OnAnyButtonReleased;
     }
 
+    void OnDestroy()
+    {
+        PadInput.OnAnyAxisMoved   -= PadInput_OnAnyAxisMoved;
+        PadInput.OnAnyButtonPressed   -= PadInput_OnAnyButtonPressed;
+        PadInput.OnAnyButtonReleased  -= PadInput_OnAnyButtonReleased;
+    }
+
     /// <summary>
     /// Only the release handler logs PressedDuration.
     /// </summary>

@@ -239,6 +239,11 @@ public class GameTests : EngineTest
         Assert.False(End.activeSelf);
         Assert.Equal(new Vector3(10, 0, 0), octopus.position);
         Assert.Equal(3, game.octopus.octopus.transform.localPosition.y, 3);
+
+        // The next game's octopus waits again before it hunts.
+        game.crab.transform.position = new Vector3(6, 0, 0);
+        Do(PressStart + "; wait 0.5");
+        Assert.Equal(Vector3.zero, game.octopus.GetComponent<Rigidbody>().velocity);
     }
 
     [Fact]
@@ -263,9 +268,15 @@ public class GameTests : EngineTest
     }
 
     [Fact]
-    public void TheFirstGameShowsTheNekkidHintAtItsStart()
+    public void EachGameShowsTheNekkidHintAtItsStart()
     {
         StartAway();
+        Assert.True(game.hint.enabled);
+        Assert.Equal("Nekkid", game.hint.sprite.name);
+        game.manager.EndGame();
+        Do("wait 8.1");
+        game.crab.transform.position = new Vector3(40, 0, 0);
+        Do(PressStart);
         Assert.True(game.hint.enabled);
         Assert.Equal("Nekkid", game.hint.sprite.name);
     }

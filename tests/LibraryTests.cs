@@ -9,14 +9,13 @@ using Xunit;
 
 public class PhonicTests : EngineTest
 {
-    PhonicLoader Load(string group, int channels)
+    PhonicLoader Load(string group, int channels, params string[] clips)
     {
         var go = Inactive("Loader");
         var loader = go.AddComponent<PhonicLoader>();
         var phonicGroup = ScriptableObject.CreateInstance<PhonicGroup>();
         phonicGroup.name = group;
-        phonicGroup.clips.Add(AudioClip.Create("Beep", 22050, 1, 44100, false));
-        phonicGroup.clips.Add(AudioClip.Create("Boop", 22050, 1, 44100, false));
+        foreach (var clip in clips) phonicGroup.clips.Add(AudioClip.Create(clip, 22050, 1, 44100, false));
         loader.groups = new[] { phonicGroup };
         loader.maxChannels = channels;
         loader.unloadOnDestroy = true;
@@ -27,7 +26,7 @@ public class PhonicTests : EngineTest
     [Fact]
     public void PlaysNamedAndRandomClipsWithOptionsOverTheDefaults()
     {
-        Load("Sfx", 4);
+        Load("Sfx", 4, "Beep", "Boop");
         var named = Phonic.Play("SFX/beep", Phonic.Volume(0.5f), Phonic.Position(new Vector3(1, 2, 3)));
         Assert.Equal("Beep", named.clip.name);
         Assert.Equal(0.5f, named.volume);
@@ -44,7 +43,8 @@ public class PhonicTests : EngineTest
     [Fact]
     public void ChannelsRunOutUnknownNamesWarnAndUnloadOnDestroy()
     {
-        var loader = Load("Ui", 2);
+        // A name listed twice, in another case, does not stop the group loading.
+        var loader = Load("Ui", 2, "Beep", "Boop", "BOOP");
         Assert.NotNull(Phonic.Play("Ui/Beep"));
         Assert.NotNull(Phonic.Play("Ui/Boop"));
         Assert.Null(Phonic.Play("Ui/Beep"));

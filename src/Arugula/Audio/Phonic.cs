@@ -118,10 +118,14 @@ namespace Arugula.Audio
 				Debug.LogWarning("[Phonic] Not initialized!");
 				return null;
 			}
-			// A path without a slash has only one part after Split, so path[1] is read from a
-			// one-element array; extra segments after the second slash are ignored.
+			// Extra segments after the second slash are ignored.
 			if (soundPath == "" || soundPath == null) return null;
 			string[] path = soundPath.Split('/');
+			if (path.Length < 2)
+			{
+				Debug.LogWarning("[Phonic] " + soundPath + " is not of the format GROUP/Clip!", Instance);
+				return null;
+			}
 			string groupName = path[0].ToLower();
 			string clipName = path[1].ToLower();
 			PhonicGroup group;

@@ -92,9 +92,8 @@ namespace Arugula.Audio
 			foreach (AudioClip clip in clips)
 			{
 				if (clip == null) continue;
-				// Add throws on duplicate keys, so two clips whose names differ only in case make
-				// BuildTable fail partway, and so does the Load that called it.
-				clipTable.Add(clip.name.ToLower(), clip);
+				// Of two clips whose names differ only in case, the first one listed is kept.
+				clipTable.TryAdd(clip.name.ToLower(), clip);
 			}
 		}
 	}
